@@ -1,0 +1,8 @@
+namespace ScreenDelta.Services
+{
+    public interface IFeatureGate
+    {
+        bool CanUse(FeatureId feature);
+        bool HasProAccess { get; }
+    }
+}

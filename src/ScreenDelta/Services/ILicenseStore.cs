@@ -1,0 +1,8 @@
+namespace ScreenDelta.Services
+{
+    public interface ILicenseStore
+    {
+        LicenseData Load();
+        void Save(LicenseData data);
+    }
+}

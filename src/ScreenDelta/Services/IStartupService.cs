@@ -1,0 +1,7 @@
+namespace ScreenDelta.Services;
+
+public interface IStartupService
+{
+    bool IsStartupEnabled();
+    string SetStartup(bool enable);
+}

@@ -1,0 +1,8 @@
+namespace ScreenDelta.Services;
+
+public enum LegalDocumentKind
+{
+    Terms,
+    Privacy,
+    ThirdPartyNotices
+}

@@ -1,0 +1,9 @@
+namespace ScreenDelta.Services;
+
+public enum LicenseState
+{
+    Free,
+    Trial,
+    Licensed,
+    StoreLicensed
+}
