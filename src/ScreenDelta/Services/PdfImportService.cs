@@ -46,7 +46,7 @@ public class PdfImportService : IPdfImportService
     /// <summary>
     /// PDFの全ページを ImageSet (ImageSetItemコレクション) に変換します。<br/>
     /// </summary>
-    public async Task<ImageSet> ImportPdfAsImageSetAsync(string pdfPath, int targetDpi = 150, IProgress<(int current, int total, string message)>? progress = null, CancellationToken ct = default)
+    public async Task<ImageSet> ImportPdfAsImageSetAsync(string pdfPath, int targetDpi = 150, IProgress<(int Current, int Total, string Message)>? progress = null, CancellationToken ct = default)
     {
         return await Task.Run(() =>
         {
@@ -111,7 +111,7 @@ public class PdfImportService : IPdfImportService
     /// 2つのPDFファイルを読み込み、自動比較（ComparisonProject）を作成します。<br/>
     /// 素早くテストして比較結果を確認する需要（ファイルAとファイルBを選択 → 差分検出）に対応。
     /// </summary>
-    public async Task<ComparisonProject> ImportPdfPairAsComparisonProjectAsync(string pdfPathA, string pdfPathB, string projectName, int targetDpi = 150, IProgress<(int current, int total, string message)>? progress = null, CancellationToken ct = default)
+    public async Task<ComparisonProject> ImportPdfPairAsComparisonProjectAsync(string pdfPathA, string pdfPathB, string projectName, int targetDpi = 150, IProgress<(int Current, int Total, string Message)>? progress = null, CancellationToken ct = default)
     {
         progress?.Report((0, 1000, "旧版PDFを変換しています..."));
         var setA = await ImportPdfAsImageSetAsync(pdfPathA, targetDpi, ScaledProgress(progress, 0, "旧版"), ct);
@@ -148,7 +148,7 @@ public class PdfImportService : IPdfImportService
     /// <summary>
     /// PDFを1つのレビュープロジェクトにインポートします（単一PDFの確認・レビュー）。
     /// </summary>
-    public async Task<ReviewProject> ImportPdfAsReviewProjectAsync(string pdfPath, string projectName, int targetDpi = 150, IProgress<(int current, int total, string message)>? progress = null, CancellationToken ct = default)
+    public async Task<ReviewProject> ImportPdfAsReviewProjectAsync(string pdfPath, string projectName, int targetDpi = 150, IProgress<(int Current, int Total, string Message)>? progress = null, CancellationToken ct = default)
     {
         progress?.Report((0, 1, "PDFを変換しています..."));
         var setA = await ImportPdfAsImageSetAsync(pdfPath, targetDpi, progress, ct);

@@ -1,0 +1,5 @@
+namespace ScreenDelta.Models;
+
+public class CaptureHistoryItem
+{
+}

@@ -1,0 +1,5 @@
+namespace ScreenDelta.Services;
+
+public enum FeatureId
+{
+}
