@@ -19,8 +19,8 @@ try
         if (args[i] == "--key" && i + 1 < args.Length) key = args[++i];
         else files.Add(args[i]);
     }
-    var pdfs = files.Where(f => Path.GetExtension(f).Equals(".pdf", StringComparison.OrdinalIgnoreCase)).ToList();
-    var images = files.Except(pdfs).ToList();
+    var pdfs = files.Where(IsPdf).ToList();
+    var images = files.Where(f => !IsPdf(f)).ToList();
 
     var license = LicenseService.CreateDefault();
     var settings = new SettingsService();
@@ -93,6 +93,8 @@ catch (Exception ex)
     Console.Error.WriteLine(ex.Message);
     return 1;
 }
+
+static bool IsPdf(string file) => Path.GetExtension(file).Equals(".pdf", StringComparison.OrdinalIgnoreCase);
 
 static void PrintItems(string prefix, ImageSet set)
 {
