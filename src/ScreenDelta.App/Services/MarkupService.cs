@@ -263,7 +263,6 @@ public class MarkupService : IMarkupService
         string numStr = obj.Number.ToString();
         float fontSize = (float)(radius * 0.95);
         using var font = new Font("Segoe UI", fontSize, FontStyle.Bold);
-        SizeF textSize = g.MeasureString(numStr, font);
         using var textBrush = new SolidBrush(Color.White);
 
         // Center text in the circle

@@ -17,9 +17,8 @@ public class ImageSetService : IImageSetService
     {
         _settingsService = settingsService;
         // セット定義（sets）とサムネイル（set_thumbs）は、どちらもアプリのデータフォルダー配下に置く。
-        var localRoot = AppPaths.DataDirectory;
         _setsFolder = Path.Combine(AppPaths.DataDirectory, "sets");
-        _thumbsFolder = Path.Combine(localRoot, "set_thumbs");
+        _thumbsFolder = Path.Combine(AppPaths.DataDirectory, "set_thumbs");
 
         Directory.CreateDirectory(_setsFolder);
         Directory.CreateDirectory(_thumbsFolder);

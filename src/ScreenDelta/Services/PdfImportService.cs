@@ -83,7 +83,7 @@ public class PdfImportService : IPdfImportService
                     var bmpData = bmp.LockBits(new Rectangle(0, 0, width, height), 
                                                System.Drawing.Imaging.ImageLockMode.WriteOnly, 
                                                System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                    System.Runtime.InteropServices.Marshal.Copy(rawBytes, 0, bmpData.Scan0, rawBytes.Length);
+                    Marshal.Copy(rawBytes, 0, bmpData.Scan0, rawBytes.Length);
                     bmp.UnlockBits(bmpData);
                     bmp.Save(pngPath, SysImageFormat.Png);
                 }
@@ -123,8 +123,7 @@ public class PdfImportService : IPdfImportService
             ? Path.GetFileNameWithoutExtension(pdfPathA) + " ↔ " + Path.GetFileNameWithoutExtension(pdfPathB) 
             : projectName;
 
-        var project = _projectService.CreateComparisonProject(finalName, setA, setB);
-        return project;
+        return _projectService.CreateComparisonProject(finalName, setA, setB);
     }
 
     private static IProgress<(int current, int total, string message)>? ScaledProgress(
@@ -157,7 +156,6 @@ public class PdfImportService : IPdfImportService
             ? Path.GetFileNameWithoutExtension(pdfPath) + " レビュー" 
             : projectName;
 
-        var project = _projectService.CreateReviewProject(finalName, setA);
-        return project;
+        return _projectService.CreateReviewProject(finalName, setA);
     }
 }

@@ -28,8 +28,7 @@ public class PresetService : IPresetService
         }
         else
         {
-            var appDataFolder = ScreenDelta.Lib.AppPaths.DataDirectory;
-            _presetsFilePath = Path.Combine(appDataFolder, "presets.json");
+            _presetsFilePath = Path.Combine(ScreenDelta.Lib.AppPaths.DataDirectory, "presets.json");
         }
     }
 
